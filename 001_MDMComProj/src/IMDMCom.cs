@@ -78,5 +78,14 @@ using System.Runtime.CompilerServices;
         [DispId(21),
             MethodImpl(MethodImplOptions.InternalCall)]
         public extern virtual void setcom();
+
+        public virtual extern event IMDMComEvents_OnActivateEventHandler OnActivate;
+        public virtual extern event IMDMComEvents_OnClickEventHandler OnClick;
+        public virtual extern event IMDMComEvents_OnCreateEventHandler OnCreate;
+        public virtual extern event IMDMComEvents_OnDblClickEventHandler OnDblClick;
+        public virtual extern event IMDMComEvents_OnDestroyEventHandler OnDestroy;
+        public virtual extern event IMDMComEvents_OnDeactivateEventHandler OnDeactivate;
+        public virtual extern event IMDMComEvents_OnKeyPressEventHandler OnKeyPress;
+        public virtual extern event IMDMComEvents_OnPaintEventHandler OnPaint;
     }
 }

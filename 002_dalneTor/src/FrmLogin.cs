@@ -173,13 +173,7 @@ namespace dalneTor
                     bol = Common.ConnectedBs(Program.config.Url2 + "/index.aspx");
                     if (bol)
                     {
-                        string s = Program.config.Url;
-                        Program.config.Url = Program.config.Url2;
-                        Program.config.Url2 = s;
-                        
-                        s = Program.config.Title;
-                        Program.config.Title = Program.config.Title2;
-                        Program.config.Title2 = s;
+                        SwapXl();
                     }
                 }
                 if (!bol)
@@ -208,6 +202,41 @@ namespace dalneTor
                 MessageBox.Show("网络故障，请稍后再访问！");
                 this.Close();
             }
+        }
+
+        /// <summary>
+        /// 主备线路互换
+        /// </summary>
+        private void SwapXl()
+        {
+            string s = Program.config.Url;
+            Program.config.Url = Program.config.Url2;
+            Program.config.Url2 = s;
+
+            s = Program.config.Title;
+            Program.config.Title = Program.config.Title2;
+            Program.config.Title2 = s;
+        }
+        /// <summary>
+        /// 页面上的“切换”：换到另一条线路并重新打开主面板
+        /// </summary>
+        public void ChangXl()
+        {
+            SwapXl();
+            CheckUrlOK(true);
+        }
+        /// <summary>
+        /// 页面登录后传入用户信息
+        /// </summary>
+        public void SetUserInfo(string uid, string ltcid, string ltname, string mobile, string truename, string uname, string upass)
+        {
+            Program.uid = uid;
+            Program.ltcid = ltcid;
+            Program.ltname = ltname;
+            Program.mobile = mobile;
+            Program.truename = truename;
+            Program.uname = uname;
+            Program.upass = upass;
         }
 
         #endregion

@@ -27,7 +27,7 @@ namespace dalneTor
 
             PORT_ERP = GetFirstAvailablePort();
             //写入注册表端口
-            Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PELVONOR", "PORT_ERP", PORT_ERP, Microsoft.Win32.RegistryValueKind.ExpandString);
+            Microsoft.Win32.Registry.SetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PELVONOR", "PORT_ERP", PORT_ERP.ToString(), Microsoft.Win32.RegistryValueKind.ExpandString);
             if (Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PELVONOR", "PORT_FTB", null) != null)
                 PORT_FTB = Convert.ToInt32(Microsoft.Win32.Registry.GetValue("HKEY_LOCAL_MACHINE\\SOFTWARE\\PELVONOR", "PORT_FTB", 0));
 
@@ -636,6 +636,7 @@ namespace dalneTor
 
             StreamReader sr = new StreamReader(response.GetResponseStream(), System.Text.Encoding.GetEncoding("UTF-8"));
             string content = sr.ReadToEnd();
+            response.Close();
             return content;
         }
         public static string Img2Str(string ImgPath)
