@@ -104,6 +104,17 @@ namespace Tests
             MessageInfo back = ftb.Ask(new MessageInfo { MessageType = MessageType.TestConnectionTo, Title = "连接测试" });
             Assert.Equal(MessageType.TestConnectionBack, back.MessageType);
             Assert.Equal("连接测试", back.Title);
+
+            using (TcpClient c = new TcpClient())
+            {
+                c.Connect(IPAddress.Loopback, Message.PORT_ERP);
+                foreach (string title in new[] { "第一条", "同一连接的第二条" })
+                {
+                    byte[] buff = Ftb.Gb2312.GetBytes(JsonMapper.ToJson(new MessageInfo { MessageType = MessageType.TestConnectionTo, Title = title }));
+                    c.GetStream().Write(buff, 0, buff.Length);
+                    Assert.Equal(title, ftb.Next().Title);
+                }
+            }
         }
 
         [Fact]
@@ -128,13 +139,14 @@ namespace Tests
             {
                 new Message_FY_CS { xiaoqu = "星海小区", jiage = "1500000", jianyu = "2005年", huxingtu = Picture("cs-hx.png"),
                     PicList = new List<MessagePic> { new MessagePic { Id = 1, Path = Picture("cs-1.png") } } },
-                new Message_FY_CS { xiaoqu = "海景园", jiage = "800000", PicList = new List<MessagePic>() }
+                new Message_FY_CS { xiaoqu = "海景园", jiage = "800000", beizhu = "南北通透 & 近地铁 <急售>", PicList = new List<MessagePic>() }
             };
             MessageInfo back = ftb.Ask(new MessageInfo { MessageType = MessageType.FYCSAdd, CsList = houses });
             Assert.Equal(MessageType.FYCSAddReturn, back.MessageType);
             Assert.StartsWith("OK houses=2 pics=2 file=", back.Content);
             string xml = File.ReadAllText(Path.Combine(site, back.Content.Substring(back.Content.IndexOf("file=") + 5)));
             Assert.Contains("<xiaoqu>海景园</xiaoqu>", xml);
+            Assert.Contains("<beizhu>南北通透 &amp; 近地铁 &lt;急售&gt;</beizhu>", xml);
         }
 
         [Fact]
@@ -142,7 +154,7 @@ namespace Tests
         {
             List<Message_FY_CZ> houses = new List<Message_FY_CZ>
             {
-                new Message_FY_CZ { xiaoqu = "星海小区", jiage = "2500", PicList = new List<MessagePic> { new MessagePic { Id = 1, Path = Picture("cz-1.png") } } }
+                new Message_FY_CZ { xiaoqu = "星海小区", jiage = "2500", title = "整租 <拎包入住> & 家电全", PicList = new List<MessagePic> { new MessagePic { Id = 1, Path = Picture("cz-1.png") } } }
             };
             MessageInfo back = ftb.Ask(new MessageInfo { MessageType = MessageType.FYCZAdd, CzList = houses });
             Assert.Equal(MessageType.FYCZAddReturn, back.MessageType);
@@ -166,6 +178,7 @@ namespace Tests
             Assert.StartsWith("OK houses=1 pics=1 file=", back.Content);
             string xml = File.ReadAllText(Path.Combine(site, back.Content.Substring(back.Content.IndexOf("file=") + 5)));
             Assert.Contains("fyhao='9001'", xml);
+            Assert.Contains("<kind>Rent</kind>", xml);
             Assert.Contains("tuid='1'", xml);
             Assert.DoesNotContain("tuid='2'", xml);
         }

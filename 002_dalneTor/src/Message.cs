@@ -14,6 +14,7 @@ using Microsoft.Win32;
 using System.Xml.Serialization;
 using System.IO;
 using System.Drawing;
+using System.Security;
 
 
 namespace dalneTor
@@ -70,6 +71,10 @@ namespace dalneTor
             catch (SocketException)
             {
                 return "发送失败";
+            }
+            finally
+            {
+                clientsocket.Close();
             }
         }
         public string SendFY_CZ(List<int> ids, string yu, List<string> sites)
@@ -157,8 +162,8 @@ namespace dalneTor
                 {
                     try
                     {
-                        client.BeginReceive(tempstate.buffer, 0, 1024 * 1024 * 5, SocketFlags.None, new AsyncCallback(Receive), client);
                         var strrevc = Encoding.GetEncoding("gb2312").GetString(tempstate.buffer, 0, length);
+                        client.BeginReceive(tempstate.buffer, 0, 1024 * 1024 * 5, SocketFlags.None, new AsyncCallback(Receive), tempstate);
                         var mess = JsonMapper.ToObject<MessageInfo>(strrevc);
                         string strPost = "";
 
@@ -259,9 +264,14 @@ namespace dalneTor
                         SendMessage(PORT_FTB, m);
                     }
                 }
+                else
+                {
+                    client.Close();
+                }
             }
             catch (Exception)
             {
+                client.Close();
             }
         }
         public static string xmlserialize<t>(t obj)
@@ -284,7 +294,7 @@ namespace dalneTor
             if (mt == MessageType.FYCZPicAdd)
             {
                 xml += "<house fyhao='" + fyid + "' >";
-                xml += "<kind>Sale</kind>";
+                xml += "<kind>Rent</kind>";
                 xml += "<UID>" + Program.uid + "</UID>";
                 xml += "<LTCID>" + Program.ltcid + "</LTCID>";
                 xml += "<pic>";
@@ -317,113 +327,113 @@ namespace dalneTor
                     xml += "<UID>" + Program.uid + "</UID>";
                     xml += "<LTCID>" + Program.ltcid + "</LTCID>";
                     //区域
-                    if (item.qu != "") xml += "<qu>" + item.qu + "</qu>"; else xml += "<qu />";
+                    if (item.qu != "") xml += "<qu>" + SecurityElement.Escape(item.qu) + "</qu>"; else xml += "<qu />";
                     //商圈
-                    if (item.shangquan != "") xml += "<shangquan>" + item.shangquan + "</shangquan>"; else xml += "<shangquan />";
+                    if (item.shangquan != "") xml += "<shangquan>" + SecurityElement.Escape(item.shangquan) + "</shangquan>"; else xml += "<shangquan />";
                     //小区
-                    if (item.xiaoqu != "") xml += "<xiaoqu>" + item.xiaoqu + "</xiaoqu>"; else xml += "<xiaoqu />";
+                    if (item.xiaoqu != "") xml += "<xiaoqu>" + SecurityElement.Escape(item.xiaoqu) + "</xiaoqu>"; else xml += "<xiaoqu />";
                     //房型
-                    if (item.fangzhi != "") xml += "<fangzhi>" + item.fangzhi + "</fangzhi>"; else xml += "<fangzhi />";
+                    if (item.fangzhi != "") xml += "<fangzhi>" + SecurityElement.Escape(item.fangzhi) + "</fangzhi>"; else xml += "<fangzhi />";
                     //shi
-                    if (item.shi != null) xml += "<shi>" + item.shi + "</shi>"; else xml += "<shi />";
+                    if (item.shi != null) xml += "<shi>" + SecurityElement.Escape(item.shi) + "</shi>"; else xml += "<shi />";
                     //ting
-                    if (item.ting != null) xml += "<ting>" + item.ting + "</ting>"; else xml += "<ting />";
+                    if (item.ting != null) xml += "<ting>" + SecurityElement.Escape(item.ting) + "</ting>"; else xml += "<ting />";
                     //wei
-                    if (item.wei != null) xml += "<wei>" + item.wei + "</wei>"; else xml += "<wei />";
+                    if (item.wei != null) xml += "<wei>" + SecurityElement.Escape(item.wei) + "</wei>"; else xml += "<wei />";
                     //yang
-                    if (item.yangtai != null) xml += "<yangtai>" + item.yangtai + "</yangtai>"; else xml += "<yangtai />";
+                    if (item.yangtai != null) xml += "<yangtai>" + SecurityElement.Escape(item.yangtai) + "</yangtai>"; else xml += "<yangtai />";
                     //louceng
-                    if (item.louceng != null) xml += "<louceng>" + item.louceng + "</louceng>"; else xml += "<louceng />";
+                    if (item.louceng != null) xml += "<louceng>" + SecurityElement.Escape(item.louceng) + "</louceng>"; else xml += "<louceng />";
                     //zongceng
-                    if (item.zongceng != null) xml += "<zongceng>" + item.zongceng + "</zongceng>"; else xml += "<zongceng />";
+                    if (item.zongceng != null) xml += "<zongceng>" + SecurityElement.Escape(item.zongceng) + "</zongceng>"; else xml += "<zongceng />";
 
                     //建筑面积
-                    if (item.mianji != null) xml += "<mianji>" + item.mianji + "</mianji>"; else xml += "<mianji />";
+                    if (item.mianji != null) xml += "<mianji>" + SecurityElement.Escape(item.mianji) + "</mianji>"; else xml += "<mianji />";
 
                     //套内面积
-                    if (item.mianji != null) xml += "<mianjisy>" + item.mianji + "</mianjisy>"; else xml += "<mianjisy />";
+                    if (item.mianji != null) xml += "<mianjisy>" + SecurityElement.Escape(item.mianji) + "</mianjisy>"; else xml += "<mianjisy />";
                     //厅面积
-                    if (item.tingmj != null) xml += "<tingmj>" + item.tingmj + "</tingmj>"; else xml += "<tingmj />";
+                    if (item.tingmj != null) xml += "<tingmj>" + SecurityElement.Escape(item.tingmj) + "</tingmj>"; else xml += "<tingmj />";
                     //价格
-                    if (item.jiage != null) xml += "<jiage>" + item.jiage + "</jiage>"; else xml += "<jiage />";
+                    if (item.jiage != null) xml += "<jiage>" + SecurityElement.Escape(item.jiage) + "</jiage>"; else xml += "<jiage />";
                     //付款方式
-                    if (item.sheshi != "") xml += "<sheshi>" + item.sheshi + "</sheshi>"; else xml += "<sheshi />";
+                    if (item.sheshi != "") xml += "<sheshi>" + SecurityElement.Escape(item.sheshi) + "</sheshi>"; else xml += "<sheshi />";
                     //朝向
-                    if (item.chaoxiang != "") xml += "<chaoxiang>" + item.chaoxiang + "</chaoxiang>"; else xml += "<chaoxiang />";
+                    if (item.chaoxiang != "") xml += "<chaoxiang>" + SecurityElement.Escape(item.chaoxiang) + "</chaoxiang>"; else xml += "<chaoxiang />";
                     //结构
-                    if (item.jiegou != "") xml += "<jiegou>" + item.jiegou + "</jiegou>"; else xml += "<jiegou />";
-                    if (item.zhongpianmen != "") xml += "<zhongpianmen>" + item.zhongpianmen + "</zhongpianmen>"; else xml += "<zhongpianmen />";
+                    if (item.jiegou != "") xml += "<jiegou>" + SecurityElement.Escape(item.jiegou) + "</jiegou>"; else xml += "<jiegou />";
+                    if (item.zhongpianmen != "") xml += "<zhongpianmen>" + SecurityElement.Escape(item.zhongpianmen) + "</zhongpianmen>"; else xml += "<zhongpianmen />";
                     //装修
-                    if (item.zhuangxiu != "") xml += "<zhuangxiu>" + item.zhuangxiu + "</zhuangxiu>"; else xml += "<zhuangxiu />";
-                    if (item.jianyu != "") xml += "<jianyu>" + item.jianyu + "</jianyu>"; else xml += "<jianyu />";
+                    if (item.zhuangxiu != "") xml += "<zhuangxiu>" + SecurityElement.Escape(item.zhuangxiu) + "</zhuangxiu>"; else xml += "<zhuangxiu />";
+                    if (item.jianyu != "") xml += "<jianyu>" + SecurityElement.Escape(item.jianyu) + "</jianyu>"; else xml += "<jianyu />";
                     //租期
-                    if (item.tengfangri != "") xml += "<tengfangri>" + item.tengfangri + "</tengfangri>"; else xml += "<tengfangri />";
+                    if (item.tengfangri != "") xml += "<tengfangri>" + SecurityElement.Escape(item.tengfangri) + "</tengfangri>"; else xml += "<tengfangri />";
                     //户型图
-                    if (item.huxingtu != "") xml += "<huxingtu>" + item.huxingtu + "</huxingtu>"; else xml += "<huxingtu />";
+                    if (item.huxingtu != "") xml += "<huxingtu>" + SecurityElement.Escape(item.huxingtu) + "</huxingtu>"; else xml += "<huxingtu />";
                     //物业类型
-                    if (item.wuyeleixing != "") xml += "<wuyeleixing>" + item.wuyeleixing + "</wuyeleixing>"; else xml += "<wuyeleixing />";
+                    if (item.wuyeleixing != "") xml += "<wuyeleixing>" + SecurityElement.Escape(item.wuyeleixing) + "</wuyeleixing>"; else xml += "<wuyeleixing />";
                     //物业费
-                    if (item.wuyefei != null) xml += "<wuyefei>" + item.wuyefei + "</wuyefei>"; else xml += "<wuyefei />";
+                    if (item.wuyefei != null) xml += "<wuyefei>" + SecurityElement.Escape(item.wuyefei) + "</wuyefei>"; else xml += "<wuyefei />";
                     //交通
-                    if (item.jiaotong != "") xml += "<jiaotong>" + item.jiaotong + "</jiaotong>"; else xml += "<jiaotong />";
+                    if (item.jiaotong != "") xml += "<jiaotong>" + SecurityElement.Escape(item.jiaotong) + "</jiaotong>"; else xml += "<jiaotong />";
                     //环境
-                    if (item.huanjing != "") xml += "<huanjing>" + item.huanjing + "</huanjing>"; else xml += "<huanjing />";
+                    if (item.huanjing != "") xml += "<huanjing>" + SecurityElement.Escape(item.huanjing) + "</huanjing>"; else xml += "<huanjing />";
                     //备注
-                    if (item.beizhu != "") xml += "<beizhu>" + item.beizhu + "</beizhu>"; else xml += "<beizhu />";
+                    if (item.beizhu != "") xml += "<beizhu>" + SecurityElement.Escape(item.beizhu) + "</beizhu>"; else xml += "<beizhu />";
                     //标题
-                    if (item.title != "") xml += "<title>" + item.title + "</title>"; else xml += "<title />";
+                    if (item.title != "") xml += "<title>" + SecurityElement.Escape(item.title) + "</title>"; else xml += "<title />";
                     //付款条件
-                    if (item.fukuantiaojian != "") xml += "<fukuantiaojian>" + item.fukuantiaojian + "</fukuantiaojian>"; else xml += "<fukuantiaojian />";
+                    if (item.fukuantiaojian != "") xml += "<fukuantiaojian>" + SecurityElement.Escape(item.fukuantiaojian) + "</fukuantiaojian>"; else xml += "<fukuantiaojian />";
                     //级别
-                    if (item.jibie != "") xml += "<jibie>" + item.jibie + "</jibie>"; else xml += "<jibie />";
+                    if (item.jibie != "") xml += "<jibie>" + SecurityElement.Escape(item.jibie) + "</jibie>"; else xml += "<jibie />";
                     //来源
-                    if (item.laiyuan != "") xml += "<laiyuan>" + item.laiyuan + "</laiyuan>"; else xml += "<laiyuan />";
+                    if (item.laiyuan != "") xml += "<laiyuan>" + SecurityElement.Escape(item.laiyuan) + "</laiyuan>"; else xml += "<laiyuan />";
                     //类型
-                    if (item.type != "") xml += "<type>" + item.type + "</type>"; else xml += "<type />";
+                    if (item.type != "") xml += "<type>" + SecurityElement.Escape(item.type) + "</type>"; else xml += "<type />";
                     //来源网站
-                    if (item.laiyuanURL != "") xml += "<laiyuanURL>" + item.laiyuanURL + "</laiyuanURL>"; else xml += "<laiyuanURL />";
+                    if (item.laiyuanURL != "") xml += "<laiyuanURL>" + SecurityElement.Escape(item.laiyuanURL) + "</laiyuanURL>"; else xml += "<laiyuanURL />";
                     //电话
-                    if (item.Phone != "") xml += "<Phone>" + item.Phone + "</Phone>"; else xml += "<Phone />";
+                    if (item.Phone != "") xml += "<Phone>" + SecurityElement.Escape(item.Phone) + "</Phone>"; else xml += "<Phone />";
                     //内容
-                    if (item.Content != "") xml += "<Content>" + item.Content + "</Content>"; else xml += "<Content />";
+                    if (item.Content != "") xml += "<Content>" + SecurityElement.Escape(item.Content) + "</Content>"; else xml += "<Content />";
                     //采集时间
-                    if (item.Caitime != "") xml += "<caitime>" + item.Caitime + "</caitime>"; else xml += "<caitime />";
+                    if (item.Caitime != "") xml += "<caitime>" + SecurityElement.Escape(item.Caitime) + "</caitime>"; else xml += "<caitime />";
                     //主推
-                    if (item.Zhuji != "") xml += "<Zhuji>" + item.Zhuji + "</Zhuji>"; else xml += "<Zhuji />";
+                    if (item.Zhuji != "") xml += "<Zhuji>" + SecurityElement.Escape(item.Zhuji) + "</Zhuji>"; else xml += "<Zhuji />";
                     //实地看房
-                    if (item.IsLook != "") xml += "<IsLook>" + item.IsLook + "</IsLook>"; else xml += "<IsLook />";
+                    if (item.IsLook != "") xml += "<IsLook>" + SecurityElement.Escape(item.IsLook) + "</IsLook>"; else xml += "<IsLook />";
                     //房出方式
-                    if (item.fangshi != "") xml += "<fangshi>" + item.fangshi + "</fangshi>"; else xml += "<fangshi />";
+                    if (item.fangshi != "") xml += "<fangshi>" + SecurityElement.Escape(item.fangshi) + "</fangshi>"; else xml += "<fangshi />";
                     //最短租期
-                    if (item.zuiduanzuqi != "") xml += "<zuiduanzuqi>" + item.zuiduanzuqi + "</zuiduanzuqi>"; else xml += "<zuiduanzuqi />";
+                    if (item.zuiduanzuqi != "") xml += "<zuiduanzuqi>" + SecurityElement.Escape(item.zuiduanzuqi) + "</zuiduanzuqi>"; else xml += "<zuiduanzuqi />";
                     //押金数
-                    if (item.yajin != "") xml += "<yajin>" + item.yajin + "</yajin>"; else xml += "<yajin />";
+                    if (item.yajin != "") xml += "<yajin>" + SecurityElement.Escape(item.yajin) + "</yajin>"; else xml += "<yajin />";
                     //限制条件
-                    if (item.xianzhi != "") xml += "<xianzhi>" + item.xianzhi + "</xianzhi>"; else xml += "<xianzhi />";
+                    if (item.xianzhi != "") xml += "<xianzhi>" + SecurityElement.Escape(item.xianzhi) + "</xianzhi>"; else xml += "<xianzhi />";
                     //现状
-                    if (item.nowLive != "") xml += "<nowLive>" + item.nowLive + "</nowLive>"; else xml += "<nowLive />";
+                    if (item.nowLive != "") xml += "<nowLive>" + SecurityElement.Escape(item.nowLive) + "</nowLive>"; else xml += "<nowLive />";
                     //看房时间
-                    if (item.lookTime != "") xml += "<lookTime>" + item.lookTime + "</lookTime>"; else xml += "<lookTime />";
+                    if (item.lookTime != "") xml += "<lookTime>" + SecurityElement.Escape(item.lookTime) + "</lookTime>"; else xml += "<lookTime />";
                     //栋
-                    if (item.dong != "") xml += "<dong>" + item.dong + "</dong>"; else xml += "<dong>0</dong>";
-                    if (item.dongL != "") xml += "<dongL>" + item.dongL + "</dongL>"; else xml += "<dongL>栋</dongL>";
+                    if (item.dong != "") xml += "<dong>" + SecurityElement.Escape(item.dong) + "</dong>"; else xml += "<dong>0</dong>";
+                    if (item.dongL != "") xml += "<dongL>" + SecurityElement.Escape(item.dongL) + "</dongL>"; else xml += "<dongL>栋</dongL>";
                     //单元
-                    if (item.danyuan != "") xml += "<danyuan>" + item.danyuan + "</danyuan>"; else xml += "<danyuan>0</danyuan>";
-                    if (item.danyuanL != "") xml += "<danyuanL>" + item.danyuanL + "</danyuanL>"; else xml += "<danyuanL>单元</danyuanL>";
+                    if (item.danyuan != "") xml += "<danyuan>" + SecurityElement.Escape(item.danyuan) + "</danyuan>"; else xml += "<danyuan>0</danyuan>";
+                    if (item.danyuanL != "") xml += "<danyuanL>" + SecurityElement.Escape(item.danyuanL) + "</danyuanL>"; else xml += "<danyuanL>单元</danyuanL>";
                     //房号
-                    if (item.fanghao != "") xml += "<fanghao>" + item.fanghao + "</fanghao>"; else xml += "<fanghao>0</fanghao>";
-                    if (item.fanghaoL != "") xml += "<fanghaoL>" + item.fanghaoL + "</fanghaoL>"; else xml += "<fanghaoL>室</fanghaoL>";
-                    if (item.xt != "") xml += "<xt>" + item.xt + "</xt>"; else xml += "<xt>0</xt>";
-                    if (item.xhu != "") xml += "<xhu>" + item.xhu + "</xhu>"; else xml += "<xhu>0</xhu>";
+                    if (item.fanghao != "") xml += "<fanghao>" + SecurityElement.Escape(item.fanghao) + "</fanghao>"; else xml += "<fanghao>0</fanghao>";
+                    if (item.fanghaoL != "") xml += "<fanghaoL>" + SecurityElement.Escape(item.fanghaoL) + "</fanghaoL>"; else xml += "<fanghaoL>室</fanghaoL>";
+                    if (item.xt != "") xml += "<xt>" + SecurityElement.Escape(item.xt) + "</xt>"; else xml += "<xt>0</xt>";
+                    if (item.xhu != "") xml += "<xhu>" + SecurityElement.Escape(item.xhu) + "</xhu>"; else xml += "<xhu>0</xhu>";
                     //基本项
-                    if (item.FangZhu != "") xml += "<FangZhu>" + item.FangZhu + "</FangZhu>"; else xml += "<FangZhu />";
-                    if (item.sex != "") xml += "<sex>" + item.sex + "</sex>"; else xml += "<sex />";
+                    if (item.FangZhu != "") xml += "<FangZhu>" + SecurityElement.Escape(item.FangZhu) + "</FangZhu>"; else xml += "<FangZhu />";
+                    if (item.sex != "") xml += "<sex>" + SecurityElement.Escape(item.sex) + "</sex>"; else xml += "<sex />";
                     //经纪人简称
                     xml += "<eJing></eJing>";
                     //职务
                     xml += "<nWei></nWei>";
                     //附属设施
-                    if (item.fushu != "") xml += "<fushu>" + item.fushu + "</fushu>"; else xml += "<fushu/>";
+                    if (item.fushu != "") xml += "<fushu>" + SecurityElement.Escape(item.fushu) + "</fushu>"; else xml += "<fushu/>";
                     //发证时间
                     if (item.FazhengDate != default(DateTime)) xml += "<fazhengDate>" + item.FazhengDate + "</fazhengDate>"; else xml += "<fazhengDate/>";
                     xml += "<pic>";
@@ -493,48 +503,48 @@ namespace dalneTor
                     xml += "<UID>" + Program.uid + "</UID>";
                     xml += "<LTCID>" + Program.ltcid + "</LTCID>";
                     //区域
-                    if (item.qu != "") xml += "<qu>" + item.qu + "</qu>"; else xml += "<qu />";
+                    if (item.qu != "") xml += "<qu>" + SecurityElement.Escape(item.qu) + "</qu>"; else xml += "<qu />";
                     //商圈
-                    if (item.shangquan != "") xml += "<shangquan>" + item.shangquan + "</shangquan>"; else xml += "<shangquan />";
+                    if (item.shangquan != "") xml += "<shangquan>" + SecurityElement.Escape(item.shangquan) + "</shangquan>"; else xml += "<shangquan />";
                     //小区
-                    if (item.xiaoqu != "") xml += "<xiaoqu>" + item.xiaoqu + "</xiaoqu>"; else xml += "<xiaoqu />";
+                    if (item.xiaoqu != "") xml += "<xiaoqu>" + SecurityElement.Escape(item.xiaoqu) + "</xiaoqu>"; else xml += "<xiaoqu />";
                     //房型
-                    if (item.fangzhi != "") xml += "<fangzhi>" + item.fangzhi + "</fangzhi>"; else xml += "<fangzhi />";
+                    if (item.fangzhi != "") xml += "<fangzhi>" + SecurityElement.Escape(item.fangzhi) + "</fangzhi>"; else xml += "<fangzhi />";
                     //shi
-                    if (item.shi != null) xml += "<shi>" + item.shi + "</shi>"; else xml += "<shi />";
+                    if (item.shi != null) xml += "<shi>" + SecurityElement.Escape(item.shi) + "</shi>"; else xml += "<shi />";
                     //ting
-                    if (item.ting != null) xml += "<ting>" + item.ting + "</ting>"; else xml += "<ting />";
+                    if (item.ting != null) xml += "<ting>" + SecurityElement.Escape(item.ting) + "</ting>"; else xml += "<ting />";
                     //wei
-                    if (item.wei != null) xml += "<wei>" + item.wei + "</wei>"; else xml += "<wei />";
+                    if (item.wei != null) xml += "<wei>" + SecurityElement.Escape(item.wei) + "</wei>"; else xml += "<wei />";
                     //yang
-                    if (item.yangtai != null) xml += "<yangtai>" + item.yangtai + "</yangtai>"; else xml += "<yangtai />";
+                    if (item.yangtai != null) xml += "<yangtai>" + SecurityElement.Escape(item.yangtai) + "</yangtai>"; else xml += "<yangtai />";
                     //louceng
-                    if (item.louceng != null) xml += "<louceng>" + item.louceng + "</louceng>"; else xml += "<louceng />";
+                    if (item.louceng != null) xml += "<louceng>" + SecurityElement.Escape(item.louceng) + "</louceng>"; else xml += "<louceng />";
                     //zongceng
-                    if (item.zongceng != null) xml += "<zongceng>" + item.zongceng + "</zongceng>"; else xml += "<zongceng />";
+                    if (item.zongceng != null) xml += "<zongceng>" + SecurityElement.Escape(item.zongceng) + "</zongceng>"; else xml += "<zongceng />";
 
                     //建筑面积
-                    if (item.mianji != null) xml += "<mianji>" + item.mianji + "</mianji>"; else xml += "<mianji />";
+                    if (item.mianji != null) xml += "<mianji>" + SecurityElement.Escape(item.mianji) + "</mianji>"; else xml += "<mianji />";
 
                     //套内面积
-                    if (item.mianji != null) xml += "<mianjisy>" + item.mianji + "</mianjisy>"; else xml += "<mianjisy />";
+                    if (item.mianji != null) xml += "<mianjisy>" + SecurityElement.Escape(item.mianji) + "</mianjisy>"; else xml += "<mianjisy />";
                     //厅面积
-                    if (item.tingmj != null) xml += "<tingmj>" + item.tingmj + "</tingmj>"; else xml += "<tingmj />";
+                    if (item.tingmj != null) xml += "<tingmj>" + SecurityElement.Escape(item.tingmj) + "</tingmj>"; else xml += "<tingmj />";
                     //价格
                     if (item.jiage != null) xml += "<jiage>" + Math.Round(Convert.ToDouble(item.jiage) / 10000, 2) + "</jiage>"; else xml += "<jiage />";
                     //单价
-                    if (item.danjia != null) xml += "<danjia>" + item.danjia + "</danjia>"; else xml += "<danjia />";
+                    if (item.danjia != null) xml += "<danjia>" + SecurityElement.Escape(item.danjia) + "</danjia>"; else xml += "<danjia />";
                     //付款方式
-                    if (item.sheshi != "") xml += "<sheshi>" + item.sheshi + "</sheshi>"; else xml += "<sheshi />";
+                    if (item.sheshi != "") xml += "<sheshi>" + SecurityElement.Escape(item.sheshi) + "</sheshi>"; else xml += "<sheshi />";
                     //产权
-                    xml += "<chanquan>" + item.chanquan + "</chanquan>";
+                    xml += "<chanquan>" + SecurityElement.Escape(item.chanquan) + "</chanquan>";
                     //朝向
-                    if (item.chaoxiang != "") xml += "<chaoxiang>" + item.chaoxiang + "</chaoxiang>"; else xml += "<chaoxiang />";
+                    if (item.chaoxiang != "") xml += "<chaoxiang>" + SecurityElement.Escape(item.chaoxiang) + "</chaoxiang>"; else xml += "<chaoxiang />";
                     //结构
-                    if (item.jiegou != "") xml += "<jiegou>" + item.jiegou + "</jiegou>"; else xml += "<jiegou />";
-                    if (item.zhongpianmen != "") xml += "<zhongpianmen>" + item.zhongpianmen + "</zhongpianmen>"; else xml += "<zhongpianmen />";
+                    if (item.jiegou != "") xml += "<jiegou>" + SecurityElement.Escape(item.jiegou) + "</jiegou>"; else xml += "<jiegou />";
+                    if (item.zhongpianmen != "") xml += "<zhongpianmen>" + SecurityElement.Escape(item.zhongpianmen) + "</zhongpianmen>"; else xml += "<zhongpianmen />";
                     //装修
-                    if (item.zhuangxiu != "") xml += "<zhuangxiu>" + item.zhuangxiu + "</zhuangxiu>"; else xml += "<zhuangxiu />";
+                    if (item.zhuangxiu != "") xml += "<zhuangxiu>" + SecurityElement.Escape(item.zhuangxiu) + "</zhuangxiu>"; else xml += "<zhuangxiu />";
                     //数字
                     try
                     {
@@ -547,49 +557,49 @@ namespace dalneTor
                     {
                         item.jianyu = "";
                     }
-                    xml += "<jianyu>" + item.jianyu + "</jianyu>";
+                    xml += "<jianyu>" + SecurityElement.Escape(item.jianyu) + "</jianyu>";
 
                     //租期
-                    if (item.tengfangri != "") xml += "<tengfangri>" + item.tengfangri + "</tengfangri>"; else xml += "<tengfangri />";
+                    if (item.tengfangri != "") xml += "<tengfangri>" + SecurityElement.Escape(item.tengfangri) + "</tengfangri>"; else xml += "<tengfangri />";
                     //发证
                     if (item.FazhengDate != default(DateTime)) xml += "<fazhengDate>" + item.FazhengDate + "</fazhengDate>"; else xml += "<fazhengDate/>";
 
                     //物业类型
-                    if (item.wuyeleixing != "") xml += "<wuyeleixing>" + item.wuyeleixing + "</wuyeleixing>"; else xml += "<wuyeleixing />";
+                    if (item.wuyeleixing != "") xml += "<wuyeleixing>" + SecurityElement.Escape(item.wuyeleixing) + "</wuyeleixing>"; else xml += "<wuyeleixing />";
                     //物业费
-                    if (item.wuyefei != null) xml += "<wuyefei>" + item.wuyefei + "</wuyefei>"; else xml += "<wuyefei />";
+                    if (item.wuyefei != null) xml += "<wuyefei>" + SecurityElement.Escape(item.wuyefei) + "</wuyefei>"; else xml += "<wuyefei />";
                     //交通
-                    if (item.jiaotong != "") xml += "<jiaotong>" + item.jiaotong + "</jiaotong>"; else xml += "<jiaotong />";
+                    if (item.jiaotong != "") xml += "<jiaotong>" + SecurityElement.Escape(item.jiaotong) + "</jiaotong>"; else xml += "<jiaotong />";
                     //现状
-                    if (item.nowLive != "") xml += "<nowLive>" + item.nowLive + "</nowLive>"; else xml += "<nowLive />";
+                    if (item.nowLive != "") xml += "<nowLive>" + SecurityElement.Escape(item.nowLive) + "</nowLive>"; else xml += "<nowLive />";
                     //看房时间
-                    if (item.lookTime != "") xml += "<lookTime>" + item.lookTime + "</lookTime>"; else xml += "<lookTime />";
+                    if (item.lookTime != "") xml += "<lookTime>" + SecurityElement.Escape(item.lookTime) + "</lookTime>"; else xml += "<lookTime />";
                     //栋
-                    if (item.dong != "") xml += "<dong>" + item.dong + "</dong>"; else xml += "<dong>0</dong>";
-                    if (item.dongL != "") xml += "<dongL>" + item.dongL + "</dongL>"; else xml += "<dongL>栋</dongL>";
+                    if (item.dong != "") xml += "<dong>" + SecurityElement.Escape(item.dong) + "</dong>"; else xml += "<dong>0</dong>";
+                    if (item.dongL != "") xml += "<dongL>" + SecurityElement.Escape(item.dongL) + "</dongL>"; else xml += "<dongL>栋</dongL>";
                     //单元
-                    if (item.danyuan != "") xml += "<danyuan>" + item.danyuan + "</danyuan>"; else xml += "<danyuan>0</danyuan>";
-                    if (item.danyuanL != "") xml += "<danyuanL>" + item.danyuanL + "</danyuanL>"; else xml += "<danyuanL>单元</danyuanL>";
+                    if (item.danyuan != "") xml += "<danyuan>" + SecurityElement.Escape(item.danyuan) + "</danyuan>"; else xml += "<danyuan>0</danyuan>";
+                    if (item.danyuanL != "") xml += "<danyuanL>" + SecurityElement.Escape(item.danyuanL) + "</danyuanL>"; else xml += "<danyuanL>单元</danyuanL>";
                     //房号
-                    if (item.fanghao != "") xml += "<fanghao>" + item.fanghao + "</fanghao>"; else xml += "<fanghao>0</fanghao>";
-                    if (item.fanghaoL != "") xml += "<fanghaoL>" + item.fanghaoL + "</fanghaoL>"; else xml += "<fanghaoL>室</fanghaoL>";
-                    if (item.xt != "") xml += "<xt>" + item.xt + "</xt>"; else xml += "<xt>0</xt>";
-                    if (item.xhu != "") xml += "<xhu>" + item.xhu + "</xhu>"; else xml += "<xhu>0</xhu>";
+                    if (item.fanghao != "") xml += "<fanghao>" + SecurityElement.Escape(item.fanghao) + "</fanghao>"; else xml += "<fanghao>0</fanghao>";
+                    if (item.fanghaoL != "") xml += "<fanghaoL>" + SecurityElement.Escape(item.fanghaoL) + "</fanghaoL>"; else xml += "<fanghaoL>室</fanghaoL>";
+                    if (item.xt != "") xml += "<xt>" + SecurityElement.Escape(item.xt) + "</xt>"; else xml += "<xt>0</xt>";
+                    if (item.xhu != "") xml += "<xhu>" + SecurityElement.Escape(item.xhu) + "</xhu>"; else xml += "<xhu>0</xhu>";
                     //备注
-                    if (item.beizhu != "") xml += "<beizhu>" + item.beizhu + "</beizhu>"; else xml += "<beizhu />";
+                    if (item.beizhu != "") xml += "<beizhu>" + SecurityElement.Escape(item.beizhu) + "</beizhu>"; else xml += "<beizhu />";
                     //来源
-                    if (item.laiyuan != "") xml += "<laiyuan>" + item.laiyuan + "</laiyuan>"; else xml += "<laiyuan />";
-                    if (item.FangZhu != "") xml += "<FangZhu>" + item.FangZhu + "</FangZhu>"; else xml += "<FangZhu />";
-                    if (item.sex != "") xml += "<sex>" + item.sex + "</sex>"; else xml += "<sex />";
+                    if (item.laiyuan != "") xml += "<laiyuan>" + SecurityElement.Escape(item.laiyuan) + "</laiyuan>"; else xml += "<laiyuan />";
+                    if (item.FangZhu != "") xml += "<FangZhu>" + SecurityElement.Escape(item.FangZhu) + "</FangZhu>"; else xml += "<FangZhu />";
+                    if (item.sex != "") xml += "<sex>" + SecurityElement.Escape(item.sex) + "</sex>"; else xml += "<sex />";
                     //电话
-                    if (item.Phone != "") xml += "<Phone>" + item.Phone + "</Phone>"; else xml += "<Phone />";
+                    if (item.Phone != "") xml += "<Phone>" + SecurityElement.Escape(item.Phone) + "</Phone>"; else xml += "<Phone />";
 
                     //经纪人简称
                     xml += "<eJing></eJing>";
                     //职务
                     xml += "<nWei></nWei>";
                     //附属设施
-                    if (item.fushu != "") xml += "<fushu>" + item.fushu + "</fushu>"; else xml += "<fushu/>";
+                    if (item.fushu != "") xml += "<fushu>" + SecurityElement.Escape(item.fushu) + "</fushu>"; else xml += "<fushu/>";
 
                     xml += "<pic>";
                     if (item.huxingtu != "")
