@@ -12,14 +12,11 @@ internal sealed partial class IMDMComEvents_EventProvider : IMDMComEvents_Event,
     IConnectionPointContainer m_ConnectionPointContainer;
 
     /// <summary>
-    /// Looks up the connection point for the IMDMComEvents interface; the GUID here must match the
-    /// Guid on IMDMComEvents or FindConnectionPoint fails.
+    /// Looks up the connection point for the IMDMComEvents interface by the Guid on IMDMComEvents.
     /// </summary>
     private void Init() {
-        IConnectionPoint tmpConnectionPoint;
-        Guid tmpIID = new Guid(0x4394fca1, 0xe22a, 0x4610, 0xa6, 0x68, 0x3a, 0x57, 0xf2, 0xea, 0xc4, 0xdf);
-        m_ConnectionPointContainer.FindConnectionPoint(ref tmpIID, out tmpConnectionPoint);
-        m_ConnectionPoint = tmpConnectionPoint;
+        Guid tmpIID = typeof(IMDMComEvents).GUID;
+        m_ConnectionPointContainer.FindConnectionPoint(ref tmpIID, out m_ConnectionPoint);
         // The helper list and the connection point are created together and cleared together, so a
         // null list means there is no live connection point.
         m_aEventSinkHelpers = new ArrayList();
@@ -39,11 +36,9 @@ handler) {
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
             // Advise runs before the helper is stored; if it throws, nothing is added to the list
             // and the lock is still released by finally.
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnActivateDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -100,9 +95,7 @@ Marshal.ReleaseComObject(m_ConnectionPoint);
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnClickDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -149,9 +142,7 @@ Marshal.ReleaseComObject(m_ConnectionPoint);
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnCreateDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -199,9 +190,7 @@ handler) {
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnDblClickDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -250,9 +239,7 @@ Marshal.ReleaseComObject(m_ConnectionPoint);
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnDestroyDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -301,9 +288,7 @@ handler) {
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnDeactivateDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -352,9 +337,7 @@ handler) {
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnKeyPressDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
@@ -402,9 +385,7 @@ Marshal.ReleaseComObject(m_ConnectionPoint);
 
             IMDMComEvents_SinkHelper helper = new 
 IMDMComEvents_SinkHelper();
-            int cookie = 0;
-            m_ConnectionPoint.Advise(helper, out cookie);
-            helper.m_dwCookie = cookie;
+            m_ConnectionPoint.Advise(helper, out helper.m_dwCookie);
             helper.m_OnPaintDelegate = handler;
             m_aEventSinkHelpers.Add(helper);
         }
